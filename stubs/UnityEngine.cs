@@ -169,7 +169,7 @@ public struct LayerMask { }
 public struct Ray
 {
 	public Vector3 origin, direction;
-	public Ray(Vector3 origin, Vector3 direction) => (this.origin, this.direction) = (origin, direction);
+	public Ray(Vector3 origin, Vector3 direction) => (this.origin, this.direction) = (origin, Vector3.Normalize(direction));
 }
 
 public struct RaycastHit
