@@ -306,12 +306,14 @@ public static class Engine
 	static void Step()
 	{
 		var touching = new HashSet<(Collider, Collider)>();
+		var boxes = Colliders().Where(c => c.GetComponent<Rigidbody>() == null).ToList();
 		foreach (var body in objects.Select(o => o.GetComponent<Rigidbody>()).Where(r => r != null).ToList())
 		{
 			if (body.useGravity) body.velocity.Y -= 9.81f * Time.deltaTime;
 			body.position += body.velocity * Time.deltaTime;
 			var own = body.GetComponent<Collider>();
-			foreach (var box in Colliders().Where(c => own != null && c.GetComponent<Rigidbody>() == null).ToList())
+			if (own == null) continue;
+			foreach (var box in boxes)
 			{
 				var overlap = (own.size + box.size) / 2 - Vector3.Abs(body.position - box.transform.position);
 				int axis = Enumerable.Range(0, 3).MinBy(i => overlap[i]);
