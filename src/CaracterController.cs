@@ -29,7 +29,7 @@ using UnityEngine;
     {
         vel = GetComponent<Rigidbody>().velocity;
         Ray downray = new Ray(transform.position, Vector3.down);
-        // If the ray hits nothing, hit keeps its previous value, so the last distance is reused.
+        // If the ray hits nothing, hit is empty and its distance reads 0.
         Physics.Raycast(downray, out hit);
         // Too close to the ground pushes up by the shortfall; between legs - feet and legs the
         // body hovers with no vertical speed.

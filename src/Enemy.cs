@@ -36,9 +36,8 @@ using UnityEngine.UI;
         // Horizontal distance only: subtracting the height difference removes the vertical part.
         distance = (target.transform.position - transform.position-Vector3.up * (target.transform.position.y-transform.position.y)).magnitude;
         Ray rayattack = new Ray(transform.position + raiseCentre * Vector3.up, transform.forward);
-        // attackhit keeps its previous value when the ray hits nothing, and a hit on an object
-        // without a transform is not guarded.
-        Physics.Raycast(rayattack, out attackhit);
+        // A ray that hits nothing reads as out of range.
+        if (!Physics.Raycast(rayattack, out attackhit)) attackhit.distance = Mathf.Infinity;
         Ray downray = new Ray(transform.position + raiseCentre * Vector3.up, -Vector3.up);
         Physics.Raycast(downray, out hit);
         if (hit.distance < legs)

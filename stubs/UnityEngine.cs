@@ -7,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine;
 
@@ -51,6 +50,7 @@ public static class Mathf
 {
 	public static float Sin(float f) => MathF.Sin(f);
 	public static float Cos(float f) => MathF.Cos(f);
+	public const float Infinity = float.PositiveInfinity;
 }
 
 public enum KeyCode { Space, Escape, A, D, UpArrow, DownArrow, RightArrow, LeftArrow }
@@ -180,11 +180,10 @@ public struct RaycastHit
 
 public static class Physics
 {
-	// The nearest solid box that the ray enters; one that it starts in is not hit. On a miss hitInfo keeps
-	// what it held, as the scripts expect.
+	// The nearest solid box that the ray enters; one that it starts in is not hit. On a miss hitInfo is empty.
 	public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 	{
-		Unsafe.SkipInit(out hitInfo);
+		hitInfo = default;
 		float nearest = float.PositiveInfinity;
 		foreach (var box in Engine.Colliders().Where(c => !c.isTrigger))
 		{

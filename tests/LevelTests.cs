@@ -81,6 +81,10 @@ public class LevelTests
 			Engine.Run(2);
 			Assert.Equal(0, enemy.velocity.Z);
 		}
+		// Above the walls its forward ray hits nothing, so it walks on.
+		enemy.position = new Vector3(0, 5, -12);
+		Engine.Run(1);
+		Assert.Equal(-3, enemy.velocity.Z, 0.05f);
 	}
 
 	[Fact]
